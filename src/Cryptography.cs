@@ -101,9 +101,10 @@ namespace TelvaBex {
 					{
 						using (var _crypt = new CryptoStream(_out, decryptor, CryptoStreamMode.Read))
 						{
-							// A single Read is relied on to fill the buffer; the unused trailing
-							// zeros are trimmed by DecryptAesBase64.
-							int len = _crypt.Read(dst, 0, dst.Length);
+							// Reads until the stream ends, since one Read may return part of the
+							// data; the unused trailing zeros are trimmed by DecryptAesBase64.
+							int len = 0, read;
+							while ((read = _crypt.Read(dst, len, dst.Length - len)) > 0) len += read;
 						}
 					}
 				}

@@ -12,7 +12,7 @@ namespace TelvaBex
 		public class Enemy : MonoBehaviour
 		{
 			[SerializeField]
-			private ObjectPool.PoolObjectType objectType = ObjectPool.PoolObjectType.Enemy;
+			private ObjectPool.PoolObjectType objectType = ObjectPool.PoolObjectType.NormalEnemy;
 
 			[SerializeField]
 			private Color mainColor = Color.white;

@@ -115,6 +115,7 @@ namespace TelvaBex.CalnoTor
         private int stockRewardResouce;
         private int animationNowResouce;
         private bool isUsedReward = false;
+        public bool IsUsedReward => isUsedReward;
         private int count = 0;
         private int playSeCount = 3;
         private bool isSkip = true;

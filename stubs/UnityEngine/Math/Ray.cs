@@ -1,0 +1,26 @@
+// Stand-in for UnityEngine.Ray (Unity engine): an origin and a unit direction.
+namespace UnityEngine
+{
+    public struct Ray
+    {
+        private Vector3 m_Origin;
+        private Vector3 m_Direction;
+
+        // The direction is stored normalized, as Unity's is.
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            m_Origin = origin;
+            m_Direction = direction.normalized;
+        }
+
+        public Vector3 origin
+        {
+            get { return m_Origin; }
+        }
+
+        public Vector3 direction
+        {
+            get { return m_Direction; }
+        }
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for UnityEngine.Rect (Unity engine): an axis-aligned rectangle given by its corner
+// (x, y) and its size.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        public Vector2 position
+        {
+            get { return new Vector2(x, y); }
+        }
+
+        public Vector2 size
+        {
+            get { return new Vector2(width, height); }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for UnityEngine.EventSystems.BaseEventData and PointerEventData (Unity UI): the data an
+// event carries; a pointer event has the screen position in pixels.
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem)
+        {
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
+        public Vector2 position { get; set; }
+    }
+}
