@@ -183,6 +183,7 @@ namespace TelvaBex.CalnoTor
             GameLevelSet();
             waveText.text = string.Format("{0}", gameLevel+1);
             waveMaxText.text = string.Format("/{0}", SingletonMonoBehaviour<GameData>.Instance.StageExcelData.stageDatas.Count);
+            GameStates = GameState.Game;
         }
 
         void Update()

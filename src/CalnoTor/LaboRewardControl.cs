@@ -58,9 +58,8 @@ namespace TelvaBex.CalnoTor
 
             // 報酬型動画に、再生が開始された時のイベント通知ハンドラを登録
             rewardUtility.onStartPlaying += ResultMovieRewardOnStartPlaying;
-            // Only start and close are subscribed here. Removing a handler that was never added
-            // does nothing, so OnDestroy may list more.
             rewardUtility.onCloseAd += ResultMovieRewardOnAdClose;
+            rewardUtility.onFailedPlaying += ResultMovieRewardOnFailedPlaying;
         }
 
         private void OnDestroy()

@@ -296,7 +296,7 @@ namespace TelvaBex.CalnoTor
             if (GameData.Instance.LaboLevel >= GameData.Instance.LaboData.maxLaboLevel || resultSkip.laboLevel >= GameData.Instance.LaboData.maxLaboLevel)
             {
                 levelGauge.fillAmount = 1;
-                int transNextLevelStorage = GameData.Instance.LaboData.CalcNecessaryLaboLevelUpResource(GameData.Instance.LaboLevel);
+                int transNextLevelStorage = GameData.Instance.LaboData.CalcNecessaryLaboLevelUpResource(resultSkip.laboLevel);
                 nextLevelResouceText.text = $"{transNextLevelStorage}";
                 nowResouceText.text = $"{transNextLevelStorage}";
             }
