@@ -119,11 +119,14 @@ namespace Tests
             Assert.True((Stage.Installation.BaseObjectControlList[0].transform.position - new Vector3(0, 2, 0)).magnitude < 0.01f);
             Assert.True(nodes[0].UseBuilding);
             Assert.False(nodes[4].UseBuilding);
+            var message = GameObject.Find("MessageNode(Clone)").GetComponent<CanvasGroup>();
+            Assert.Equal(1f, message.alpha);
 
             run.Until(() => GameObject.Find("Crystal(Clone)") != null);
             Assert.Equal(2, Stage.Control.WaveEnemyCount);
             run.Until(() => GameData.Instance.GameHaveResouce == 22);
             Assert.Equal(2, GameData.Instance.GameHaveScore);
+            Assert.Equal(0f, message.alpha);
 
             run.Until(() => Stage.Control.GameLevel == 1);
             run.Do("wait 1.5");
