@@ -29,8 +29,8 @@ namespace UnityEngine
             get { return errors; }
         }
 
-        // A fresh engine: no scenes or objects (earlier ones now compare equal to null), time 0.
-        // Registered scene builders stay.
+        // A fresh engine: no scenes or objects (earlier ones now compare equal to null), time 0 and
+        // random seed 0, so a run repeats. Registered scene builders stay.
         public static void Reset(string persistentDataPath)
         {
             Generation++;
@@ -39,6 +39,7 @@ namespace UnityEngine
             Coroutine.All.Clear();
             SceneManager.ResetState();
             Time.ResetState();
+            Random.InitState(0);
             Screen.ResetState();
             Input.ResetState();
             LayerMask.ResetState();
