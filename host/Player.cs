@@ -99,7 +99,20 @@ namespace Host
                 .Skip(index - 1).FirstOrDefault();
         }
 
+        /// <summary>Taps as the EventSystem does: an exception in a handler is logged, not thrown.</summary>
         private void Tap(string name)
+        {
+            try
+            {
+                TapObject(name);
+            }
+            catch (Exception exception)
+            {
+                Debug.LogException(exception);
+            }
+        }
+
+        private void TapObject(string name)
         {
             var go = Find(name);
             if (go == null)
