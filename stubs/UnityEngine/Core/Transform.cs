@@ -73,16 +73,6 @@ namespace UnityEngine
             get { return (object)parentT == null ? this : parentT.root; }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public IEnumerator GetEnumerator()
         {
             return children.ToArray().GetEnumerator();
