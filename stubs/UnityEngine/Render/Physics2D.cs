@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Physics2D (Unity engine): every collider acts as a trigger. Each frame's
 // physics step sends OnTriggerEnter2D(other) to both objects of each pair of enabled colliders on
-// active objects that overlaps now but did not at the previous step; Raycast finds the nearest
-// enabled collider along a ray. Nothing moves or bounces: the scripts move their objects.
+// active objects that overlaps now but did not at the previous step, skipping a receiver that has
+// gone inactive since; Raycast finds the nearest enabled collider along a ray. Nothing moves or
+// bounces: the scripts move their objects.
 using System;
 using System.Collections.Generic;
 
@@ -53,18 +54,21 @@ namespace UnityEngine
             }
             touching = now;
 
-            // Sent after every pair is found, as Unity reports contacts after its step.
+            // Sent after every pair is found, as Unity reports contacts after its step. An earlier
+            // callback may have deactivated an object or disabled a collider: that one gets no more
+            // messages this step, while the other of its pair still gets its own.
             foreach ((Collider2D a, Collider2D b) in entered)
             {
-                if (a == null || b == null)
-                {
-                    continue;
-                }
-                Engine.Send(a, "OnTriggerEnter2D", b);
-                if (a != null && b != null)
-                {
-                    Engine.Send(b, "OnTriggerEnter2D", a);
-                }
+                SendEnter(a, b);
+                SendEnter(b, a);
+            }
+        }
+
+        private static void SendEnter(Collider2D receiver, Collider2D other)
+        {
+            if (receiver != null && other != null && receiver.enabled && receiver.gameObject.activeInHierarchy)
+            {
+                Engine.Send(receiver, "OnTriggerEnter2D", other);
             }
         }
 
