@@ -64,7 +64,7 @@ namespace Tests
         }
 
         [Fact]
-        public void HpBonusCrystalsFillTheGaugeAlikeAnimatedOrSkippedAndTheRewardMultiplies()
+        public void HpBonusCrystalsFillTheGaugeAlikeAnimatedOrSkippedAndTheRewardMultipliesOrFailsBackToTheMenu()
         {
             using (var run = Result.Open(250, 3))
             {
@@ -73,6 +73,14 @@ namespace Tests
                 Assert.Equal(("+30%", "325", "325", "8", "36", "86"), (Result.Text("HpBonusText"), Result.Text("GetResouceText"),
                     Result.Text("TotalResouceText"), Result.Text("LaboLevelText"), Result.Text("NowResouceText"), Result.Text("NextLevelResouceText")));
                 Assert.Equal((8, 36, 325), (GameData.Instance.LaboLevel, GameData.Instance.LevelUpStorage, GameData.Instance.AllTotalResource));
+
+                // An ad that fails to play brings the menu back, without the reward button.
+                AdfurikunMovieRewardUtility.instance.noAdAvailable = true;
+                run.Do("wait 2", "tap RewardButton", "wait 1");
+                Assert.Null(Player.Find("RewardButton"));
+                Assert.Equal(325, GameData.Instance.AllTotalResource);
+                run.Do("tap SelectButton", "wait 4");
+                Assert.True(Stage.Loaded("ModeSelection"));
             }
             using (var run = Result.Open(250, 3))
             {
@@ -92,14 +100,23 @@ namespace Tests
         }
 
         [Fact]
-        public void MaxLabLevelStopsTheGaugeFull()
+        public void MaxLabLevelStopsTheGaugeFullAndKeepsTheTotal()
         {
-            using var run = Result.Open(1000, 0, 19);
-            // Level 20 (the last) costs 843: 1000 crystals reach it, and the gauge stays full at its cost.
-            run.Do("down 640 360", "up 640 360", "wait 1");
-            Assert.Equal(20, GameData.Instance.LaboLevel);
-            Assert.Equal(("20", "843", "843"), (Result.Text("LaboLevelText"), Result.Text("NowResouceText"), Result.Text("NextLevelResouceText")));
-            Assert.Equal(1f, Player.Find("LevelGauge").GetComponent<Image>().fillAmount);
+            using (var run = Result.Open(1000, 0, 19))
+            {
+                // Level 20 (the last) costs 843: 1000 crystals reach it, and the gauge stays full at its cost.
+                run.Do("down 640 360", "up 640 360", "wait 1");
+                Assert.Equal(20, GameData.Instance.LaboLevel);
+                Assert.Equal(("20", "843", "843"), (Result.Text("LaboLevelText"), Result.Text("NowResouceText"), Result.Text("NextLevelResouceText")));
+                Assert.Equal(1f, Player.Find("LevelGauge").GetComponent<Image>().fillAmount);
+                Assert.Equal(("1000", 1000), (Result.Text("TotalResouceText"), GameData.Instance.AllTotalResource));
+            }
+            using (var run = Result.Open(100, 0, 20))
+            {
+                // Already at the last level, the count-up ends at the menu and keeps its total too.
+                run.Do("wait 12");
+                Assert.Equal(("100", 100), (Result.Text("TotalResouceText"), GameData.Instance.AllTotalResource));
+            }
         }
 
         [Fact]

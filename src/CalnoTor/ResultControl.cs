@@ -308,9 +308,9 @@ namespace TelvaBex.CalnoTor
                 float fillAmountGauge = 1f / transNextLevelStorage;
                 levelGauge.fillAmount = fillAmountGauge * resultSkip.laboLevelStorage;
 
-                GameData.Instance.AllTotalResource = resultSkip.getTotalResouce;
                 GameData.Instance.LevelUpStorage = resultSkip.laboLevelStorage;
             }
+            GameData.Instance.AllTotalResource = resultSkip.getTotalResouce;
 
             // Plays the level-up effect only when the skip itself crosses a level.
             if (GameData.Instance.LaboLevel != resultSkip.laboLevel)
@@ -493,12 +493,13 @@ namespace TelvaBex.CalnoTor
         }
         private void HaveAddComplete(Sequence sequence)
         {
-            // At max level the gauge is already full, so the menu is shown without the gauge
-            // animation or ResultSkip.
+            // At max level the gauge is already full, so the total is kept and the menu is shown
+            // without the gauge animation or ResultSkip.
             sequence.Complete();
 
             if (GameData.Instance.LaboLevel >= GameData.Instance.LaboData.maxLaboLevel)
             {
+                GameData.Instance.AllTotalResource = resultSkip.getTotalResouce;
                 selectMenu.gameObject.SetActive(true);
                 rewardButton.gameObject.SetActive(isReward);
                 playableDirectorButtonFrom.Play();
@@ -689,6 +690,7 @@ namespace TelvaBex.CalnoTor
             }
             else
             {
+                selectMenu.gameObject.SetActive(true);
                 rewardButton.gameObject.SetActive(isReward);
             }
         }
