@@ -26,15 +26,16 @@ namespace TelvaBex
 
         private void Update()
         {
-            frameCount++;
-
             // realtimeSinceStartup ignores timeScale, so a paused game still shows its frame rate.
+            // The frame that closes a window opens the next, so each window counts whole frames.
             if (Time.realtimeSinceStartup - startTime >= 1f)
             {
                 current = frameCount;
                 frameCount = 0;
                 startTime = Time.realtimeSinceStartup;
             }
+
+            frameCount++;
         }
     }
 }

@@ -361,8 +361,8 @@ namespace TelvaBex
                 var profAllocated = (float)UnityEngine.Profiling.Profiler.GetTotalAllocatedMemoryLong();
                 var profReserverd = (float)UnityEngine.Profiling.Profiler.GetTotalReservedMemoryLong();
                 stringBuilder.AppendFormat(  "mono: {0:f1} / {1:f1} MB ({2:f1}%)\ntotal: {3:f1} / {4:f1} MB ({5:f1}%)\n", 
-                                            profMonoUsed / 1f, profMonoHeap / 1f, (profMonoUsed / profMonoHeap) * 100f,
-                                            profAllocated / 1f, profReserverd / 1f, (profAllocated / profReserverd) * 100f);
+                                            profMonoUsed / (1024f * 1024f), profMonoHeap / (1024f * 1024f), (profMonoUsed / profMonoHeap) * 100f,
+                                            profAllocated / (1024f * 1024f), profReserverd / (1024f * 1024f), (profAllocated / profReserverd) * 100f);
 
                 UnityEngine.Debug.Log(stringBuilder.ToString());
             }
