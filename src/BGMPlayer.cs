@@ -232,10 +232,9 @@ namespace TelvaBex
             float firstVol = audioVolumeFadeRate[channel];
             while(duration > currentTime)
             {
-                currentTime += Time.fixedDeltaTime;
-                // Linear from the starting rate down to 0. Time steps by fixedDeltaTime once per
-                // frame, so frame rate sets the real length. Example: 0.02 per frame at 60 fps
-                // ends a 1 s fade in about 0.83 s.
+                currentTime += Time.unscaledDeltaTime;
+                // Linear from the starting rate down to 0 over duration seconds of unscaled
+                // time, so a paused game still fades.
                 audioVolumeFadeRate[channel] = Mathf.Clamp01(firstVol * (duration - currentTime) / duration);
                 yield return null;
             }
@@ -249,12 +248,18 @@ namespace TelvaBex
             // Delay uses scaled time, so timeScale 0 holds it.
             yield return new WaitForSeconds(delay);
 
+            // A Play or Stop made during the delay replaces this start.
+            if(channel != 1 - nextChannel || currentClipName == string.Empty)
+            {
+                yield break;
+            }
+
             audioSources[channel].Play();
 
             float currentTime = 0;
             while(duration > currentTime)
             {
-                currentTime += Time.fixedDeltaTime;
+                currentTime += Time.unscaledDeltaTime;
                 // A duration of 0 skips the loop and the rate goes straight to 1.
                 audioVolumeFadeRate[channel] = Mathf.Clamp01((currentTime) / duration);
                 yield return null;
@@ -268,6 +273,12 @@ namespace TelvaBex
         private IEnumerator AsyncLoadAndPlayAudio(string fileName, float duration, float delay, int channel, bool isLoop)
         {
             yield return StartCoroutine(AsyncLoadAudioClip(fileName));
+
+            // A later Play or a Stop made while this clip loaded replaces the request.
+            if(currentClipName != fileName || channel != 1 - nextChannel)
+            {
+                yield break;
+            }
 
             // 前の処理が完全に終わってないのにフェードインの処理を前に進めるとボリュームが高い状態で始まったりするので
             // そうならないように前の処理を止める
@@ -289,8 +300,7 @@ namespace TelvaBex
         //==================================================================
         private IEnumerator AsyncLoadAudioClip(string fileName)
         {
-            // Two loads of one uncached name that overlap both reach Add, and the second throws
-            // ArgumentException.
+            // Two loads of one uncached name may overlap; both store the clip under its name.
             if(IsLoadedAudioClip(fileName))
             {
                 yield break;
@@ -310,7 +320,7 @@ namespace TelvaBex
             var clip = resReq.asset as AudioClip;
             if(clip != null)
             {
-                audioClips.Add(fileName, clip);
+                audioClips[fileName] = clip;
             }
         }
 

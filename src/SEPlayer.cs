@@ -232,9 +232,8 @@ namespace TelvaBex {
 					float currentTime = 0;
 					float firstVol = this.loopAudioVolumeFadeRate[channel];
 					while (fadeOutDuration > currentTime) {
-						// fixedDeltaTime is used rather than deltaTime, so the fade length in
-						// frames does not follow the real frame time or the time scale.
-						currentTime += Time.fixedDeltaTime;
+						// Unscaled time, so the fade lasts its seconds whatever the time scale.
+						currentTime += Time.unscaledDeltaTime;
 						// The fade-out starts from the current rate, so a half-faded channel fades
 						// down from its present level.
 						this.loopAudioVolumeFadeRate[channel] = Mathf.Clamp01( firstVol * ( fadeOutDuration - currentTime ) / fadeOutDuration );
@@ -261,7 +260,7 @@ namespace TelvaBex {
 			if( 0 <= channel ) {
 				float currentTime = 0;
 				while ( fadeInDuration > currentTime ) {
-					currentTime += Time.fixedDeltaTime;
+					currentTime += Time.unscaledDeltaTime;
 					this.loopAudioVolumeFadeRate[channel] = Mathf.Clamp01( currentTime / fadeInDuration );
 					yield return null;
 				}
