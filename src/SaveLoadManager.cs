@@ -114,6 +114,7 @@ namespace TelvaBex
             //  新しくデータを作成するために、いったんセーブデータを消す。
             PlayerPrefs.DeleteKey(PlayerPrefsKeyEncrypt);
             PlayerPrefs.DeleteKey(PlayerPrefsKeyEncryptPass);
+            PlayerPrefs.DeleteKey(PlayerPrefsKeyPlain);
             PlayerPrefs.Save();
         }
     }

@@ -255,6 +255,8 @@ namespace TelvaBex
             if(sceneList == null)
             {
                 UnityEngine.Debug.LogError("SceneList is Null");
+                nextSceneNames = new List<string>();
+                return;
             }
 
             nextSceneNames = new List<string>();

@@ -42,9 +42,8 @@ namespace TelvaBex
 
                 right = Screen.width  - insideLength - safeRect.x - safeAreaSize2Width;
                 left = insideLength + safeRect.x      + safeAreaSize2Width;
-                // The top edge does not subtract the safe-area offset, unlike the other three
-                // edges.
-                up = Screen.height - insideLength     - safeAreaSize2Heigth;
+                // The top edge is the safe area's top, below a notch or cutout.
+                up = safeRect.y + safeRect.height - insideLength - safeAreaSize2Heigth;
                 down = insideLength + safeRect.y      + safeAreaSize2Heigth;
                 // Must run before PositionReset or EnemyDirectionUpdate, because they use myRect
                 // and the bounds set here.

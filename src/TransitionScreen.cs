@@ -32,6 +32,8 @@ namespace TelvaBex
 
         public FadeMode fadeMode { get; set; }
 
+        private Coroutine fadeCoroutine;
+
 
         /// <summary>
         /// 背景色を指定する
@@ -89,8 +91,13 @@ namespace TelvaBex
                 image.gameObject.SetActive(true);
             }
 
-            // Starting another fade does not stop a running one, and both write to fadeAlpha.
-            StartCoroutine(FadeInternal(fadeMode, targetAlpha, fadeDuration, finishedCallback));
+            // Starting another fade stops a running one, which then neither finishes nor hides the
+            // image; the new fade goes on from the current alpha.
+            if (fadeCoroutine != null)
+            {
+                StopCoroutine(fadeCoroutine);
+            }
+            fadeCoroutine = StartCoroutine(FadeInternal(fadeMode, targetAlpha, fadeDuration, finishedCallback));
         }
 
         /// <summary>

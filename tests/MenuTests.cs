@@ -60,6 +60,16 @@ namespace Tests
             Assert.True(TransitionScreen.Instance.finished);
             Assert.Equal(0f, TransitionScreen.Instance.fadeAlpha);
 
+            // A change asked for during the fade-in covers the screen again before the old scene goes.
+            var fade = TransitionScreen.Instance.GetComponentInChildren<Image>(true);
+            SceneSequencer.Instance.StartTitle();
+            run.Until(() => !SceneSequencer.Instance.IsLoading);
+            SceneSequencer.Instance.StartTitle();
+            run.Until(() => !Loaded("Title"));
+            Assert.True(fade.gameObject.activeSelf && TransitionScreen.Instance.fadeAlpha == 1f);
+            run.Do("wait 3");
+            Assert.True(Loaded("Title") && TransitionScreen.Instance.finished);
+
             stacker.PushScene("Credit");
             run.Do("wait 0.5");
             Assert.True(Loaded("Title") && Loaded("Credit"));

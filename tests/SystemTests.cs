@@ -69,11 +69,11 @@ namespace Tests
 
             var loader = Load();
             Assert.Equal(5, loader.GetSaveData.laboLevel);
+            PlayerPrefs.DeleteKey("PASDE");
+            Assert.Equal(7, Load().GetSaveData.laboLevel);
             loader.Delete();
             Assert.Equal(1, loader.GetSaveData.laboLevel);
-            Assert.Equal(string.Empty, PlayerPrefs.GetString("PASDE"));
-            Assert.Equal(7, Load().GetSaveData.laboLevel);
-            PlayerPrefs.DeleteKey("PASD");
+            Assert.Equal(string.Empty, PlayerPrefs.GetString("PASDEP"));
             Assert.Equal(1, Load().GetSaveData.laboLevel);
         }
 
