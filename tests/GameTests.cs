@@ -208,6 +208,15 @@ namespace Tests
             run.Do("tap ResumeButton", "wait 1");
             Assert.False(Stage.Loaded("Pause"));
             Assert.NotEqual(at, Stage.Alive[0].transform.position);
+
+            // The wave's last enemy dies just as the pause begins: the wave goes on after it.
+            run.Until(() => Stage.Alive.Count == 3 && Stage.Alive.All(e => e.transform.position.magnitude < 9));
+            foreach (var enemy in Stage.Alive.ToList())
+            {
+                run.Hit(enemy, 2);
+            }
+            run.Do("tap PauseButton", "wait 1", "tap ResumeButton", "wait 2");
+            Assert.Equal(1, Stage.Control.GameLevel);
             run.Do("tap PauseButton", "wait 1", "tap StageSelectButton", "wait 4");
             Assert.True(Stage.Loaded("ModeSelection"));
             Assert.False(Stage.Loaded("Game") || Stage.Loaded("Pause"));

@@ -313,6 +313,11 @@ namespace TelvaBex.CalnoTor
             else
             {
                 GameStates = GameState.Game;
+                // A wave whose last enemy died during the animation was refused its level-up then.
+                if (WaveEnemyCount <= 0)
+                {
+                    GameLevelUp();
+                }
             }
         }
 

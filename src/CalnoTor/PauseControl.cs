@@ -88,6 +88,11 @@ namespace TelvaBex.CalnoTor
                 // The state goes back to Game before the pause scene is popped, so play resumes as
                 // soon as the underlying scene is shown.
                 gameControl.GameStates = GameControl.GameState.Game;
+                // A wave whose last enemy died as the pause began was refused its level-up then.
+                if (gameControl.WaveEnemyCount <= 0)
+                {
+                    gameControl.LevelUp();
+                }
                 // シーン戻り.
                 SingletonMonoBehaviour<SceneStacker>.Instance.PopScene();
             }

@@ -275,6 +275,11 @@ namespace TelvaBex.CalnoTor
                         {
                             gameControl.GameStates = GameControl.GameState.Game;
                             weaponUIControl.TutorialHandImage(false);
+                            // A wave that emptied during the tutorial advances now.
+                            if (gameControl.WaveEnemyCount <= 0)
+                            {
+                                gameControl.LevelUp();
+                            }
                         }
                         // Clearing the reference stops Update from dragging it; the object stays
                         // in place as a field base.
