@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Firebase.Analytics;
 using TelvaBex;
 using TelvaBex.CalnoTor;
 using UnityEngine;
@@ -97,6 +98,12 @@ namespace Tests
             Assert.Equal(0f, enemy.transform.position.x, 3);
             var marker = GameObject.Find("EnemyDirection(Clone)");
             Assert.True(((Vector2)marker.transform.position - new Vector2(640, 670)).magnitude < 0.01f);
+
+            // A random angle (1000) spawns on the upper half of the circle.
+            var random = new StageExcelData.WaveData { spawnAngle = 1000, scale = 1, enemyHp = 1 };
+            Stage.Control.GetObjectGenerator.CreateWaveEnemy(new StageExcelData.StageData { waveDatas = Enumerable.Repeat(random, 8).ToList() });
+            run.Player.Frames(1);
+            Assert.All(Stage.Alive.Skip(3), e => Assert.InRange(e.transform.position.y, -0.01f, 15f));
 
             run.Until(() => Stage.Control.WaveEnemyCount == 2);
             Assert.False(enemy.Alive);
@@ -228,8 +235,9 @@ namespace Tests
             using var run = Stage.Enter();
             run.Until(() => Stage.Loaded("GameOver"));
             int resources = GameData.Instance.GameHaveResouce;
-            run.Do("wait 1.5", "tap ContinueButton");
+            run.Do("wait 1.5", "tap ContinueButton", "tap ContinueButton");
             run.Until(() => !Stage.Loaded("GameOver"), 10);
+            Assert.Single(FirebaseAnalytics.Logged, e => e.StartsWith("event use_continue_ad"));
             Assert.True(Stage.Control.ContinueFlag);
             run.Do("wait 1.5");
             Assert.Equal(GameControl.GameState.Game, Stage.Control.GameStates);

@@ -35,9 +35,9 @@ namespace TelvaBex.CalnoTor
                 for (int i = 0; i < divisionNumber; i++)
                 {
                     Enemy enemy = ObjectPool.EnemyInstantiate(ObjectPool.PoolObjectType.NormalEnemy);
-                    // Mathf.Cos and Mathf.Sin take radians, so the range 0 to 180 covers many full
-                    // turns.
-                    float rand = Random.Range(0.0f, 180.0f);
+                    // A random angle from 0 to 180 degrees, in the radians that Mathf.Cos and
+                    // Mathf.Sin take.
+                    float rand = Random.Range(0.0f, 180.0f) * Mathf.Deg2Rad;
                     Vector3 vec = transform.position + new Vector3(Mathf.Cos(rand) * clacTransform, Mathf.Sin(rand) * clacTransform, 0.0f);
                     enemy.transform.position = vec;
                     // Each child is placed one parent-scale away from the parent and aims at the

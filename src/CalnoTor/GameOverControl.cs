@@ -81,6 +81,11 @@ namespace TelvaBex.CalnoTor
 
         private void OnClickContinueButton()
         {
+            // A second tap while the ad is requested or playing is ignored.
+            if (isMovies)
+            {
+                return;
+            }
             AnalyticsTracker.SendUseContinueAd(SingletonMonoBehaviour<GameData>.Instance.SelectStageNumber);
             SingletonMonoBehaviour<SEPlayer>.Instance.PlayOneShot(0, "ButtonTap");
             StartCoroutine(ContinueRewardWait());

@@ -92,13 +92,13 @@ namespace TelvaBex.CalnoTor
 
             //生成角度
             float angle = 0;
-            // A spawnAngle of exactly 1000 picks a random angle; any other value is read as
-            // degrees.
+            // A spawnAngle of exactly 1000 picks a random angle from 0 to 180 degrees; any other
+            // value is read as degrees.
             float wavedataAngle = waveData.spawnAngle;
 
             //ウェーブの角度が1000ならランダム生成
 
-            angle = wavedataAngle == 1000f ? Random.Range(0f, 180f) : waveData.spawnAngle * Mathf.Deg2Rad;
+            angle = wavedataAngle == 1000f ? Random.Range(0f, 180f) * Mathf.Deg2Rad : waveData.spawnAngle * Mathf.Deg2Rad;
             
 
             //生成座標を取得
