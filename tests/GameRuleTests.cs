@@ -124,7 +124,8 @@ namespace Tests
             Assert.Equal(2, Loaded(preview));
             Assert.Empty(Fired());
 
-            Stage.Spawn(Type.NormalEnemy, -6, -1, 50);
+            // Up and to the right of the turret, across 0 degrees from its pivot.
+            Stage.Spawn(Type.NormalEnemy, -4, -1, 50);
             alive.transform.position = new Vector3(4.5f, -1, 0);
             run.Do("wait 0.03");
             var fired = Fired();

@@ -122,7 +122,7 @@ namespace TelvaBex.CalnoTor
                 }
 
                 //値を入れ替えて距離が短い順に並べる
-                targetEnemies.Sort((a, b) => Mathf.FloorToInt(a.tartgetLength - b.tartgetLength));
+                targetEnemies.Sort((a, b) => a.tartgetLength.CompareTo(b.tartgetLength));
 
                 //弾を撃てる数（弾の数）を反映させる
                 for (int i = 0; i < targetEnemies.Count; i++)
@@ -163,7 +163,7 @@ namespace TelvaBex.CalnoTor
                     targetEnemies.Add(targetEnemy);
                 }
                 //値を入れ替えて距離が短い順に並べる
-                targetEnemies.Sort((a, b) => Mathf.FloorToInt(a.tartgetLength - b.tartgetLength));
+                targetEnemies.Sort((a, b) => a.tartgetLength.CompareTo(b.tartgetLength));
 
                 //弾を撃てる数（弾の数）を反映させる
                 for (int i = 0; i < targetEnemies.Count; i++)
@@ -203,6 +203,10 @@ namespace TelvaBex.CalnoTor
                 // and 120.
                 float upLimit = PivotPoint.localEulerAngles.z + effectiveAngle;
                 float downLimit = PivotPoint.localEulerAngles.z - effectiveAngle;
+                // The angle is taken into the turn that starts at downLimit, so an arc that crosses
+                // 0 degrees still holds the enemies inside it.
+                if (pivotAngle <= downLimit) pivotAngle += Const.OneRevolution;
+                if (pivotAngle >= downLimit + Const.OneRevolution) pivotAngle -= Const.OneRevolution;
 
                 if (pivotAngle < upLimit && pivotAngle > downLimit)
                 {
