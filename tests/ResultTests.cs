@@ -82,6 +82,12 @@ namespace Tests
                 run.Do("tap SelectButton", "wait 4");
                 Assert.True(Stage.Loaded("ModeSelection"));
             }
+            using (var run = Result.Open(16, 0))
+            {
+                // 16 crystals exactly pay level 2: its gauge starts empty.
+                run.Do("wait 12");
+                Assert.Equal((2, 0, "0"), (GameData.Instance.LaboLevel, GameData.Instance.LevelUpStorage, Result.Text("NowResouceText")));
+            }
             using (var run = Result.Open(250, 3))
             {
                 run.Do("wait 12");

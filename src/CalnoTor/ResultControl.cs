@@ -447,6 +447,8 @@ namespace TelvaBex.CalnoTor
                 if (laboLevelStorage >= GameData.Instance.LaboData.CalcNecessaryLaboLevelUpResource(transLaboLevel + 1))
                 {
                     transLaboLevel++;
+                    // The new level's gauge starts empty; a surplus refills it on the next pass.
+                    laboLevelStorage = 0;
                 }
 
                 // At max level the leftover is dropped and the loop stops. Below it, the next pass
