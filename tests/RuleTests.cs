@@ -15,9 +15,9 @@ namespace Tests
             var level = new BaseLevelData();
             Assert.Equal(10f, level.CalcBaseLevelDataFloat(10.7f, 110.5f, 10));
             level.BaseLevel = 3;
-            Assert.Equal(41.5f, level.CalcBaseLevelDataFloat(10f, 115f, 10));
-            Assert.Equal(41, level.CalcBaseLevelDataInt(10f, 115f, 10));
-            Assert.Equal(52, level.CalcBaseLevelDataInt(10f, 115f, 10, 1));
+            Assert.Equal(34.5f, level.CalcBaseLevelDataFloat(10f, 120.25f, 10));
+            Assert.Equal(34, level.CalcBaseLevelDataInt(10f, 120.25f, 10));
+            Assert.Equal(46, level.CalcBaseLevelDataInt(10f, 120.25f, 10, 1));
             Assert.Equal(110f, level.CalcBaseLevelDataFloat(10f, 110.5f, 10, 7));
             Assert.Equal(110, level.CalcBaseLevelDataInt(10f, 110.5f, 10, 50));
 

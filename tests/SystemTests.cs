@@ -245,7 +245,7 @@ namespace Tests
             Assert.Equal("event second()", FirebaseAnalytics.Logged.Last());
 
             run.Do("tap StartButton", "wait 3", "tap InformationButton", "wait 3", "tap BackButton", "wait 3");
-            Assert.Equal(new[] { "[Dev] ModeSelection", "[Dev] Credit", "[Dev] ModeSelection" },
+            Assert.Equal(new[] { "[Dev] Assets/TelvaBex/Scenes/Title.unity", "[Dev] ModeSelection", "[Dev] Credit", "[Dev] ModeSelection" },
                 FirebaseAnalytics.Logged.Where(l => l.StartsWith("screen ")).Select(l => l.Substring(7, l.IndexOf(" (") - 7)));
         }
 

@@ -173,11 +173,11 @@ namespace TelvaBex.CalnoTor
             // nextLevel never pushes past it.
             if (level >= maxLevelData) { return Mathf.FloorToInt(maxData); }
 
-            // Each level step adds one maxLevelData-th of the range, so level L gives minData +
-            // (max - min) * L / maxLevelData. For example, min 10, max 110 and max level 10 give
-            // 50 at level 4, and level 2 gives 30 rather than 20.
-            var adjustment = (maxData - minData) / maxLevelData;
-            var value = minData + adjustment * level;
+            // Each level step adds one (maxLevelData - 1)-th of the range, so level L gives minData
+            // + (max - min) * (L - 1) / (maxLevelData - 1). For example, min 10, max 100 and max
+            // level 10 give 20 at level 2 and 40 at level 4.
+            var adjustment = (maxData - minData) / (maxLevelData - 1);
+            var value = minData + adjustment * (level - 1);
 
             return value;
         }

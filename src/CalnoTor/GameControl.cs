@@ -276,7 +276,7 @@ namespace TelvaBex.CalnoTor
             Sequence seqText = DOTween.Sequence();
             seqText.SetUpdate(true);
             seqText.Append(waveTextRect.DOScale(waveUpAnimationData.scaleTo, waveUpAnimationData.waveTextScaleMoveSpeed));
-            seqText.Join(waveTextRect.DOLocalMoveY(-15, waveUpAnimationData.waveTextScaleMoveSpeed));
+            seqText.Join(waveTextRect.DOLocalMoveY(waveUpAnimationData.waveTextToPointY, waveUpAnimationData.waveTextScaleMoveSpeed));
             seqText.OnComplete(() => { WaveMoveEnd(seqText); });
         }
 
@@ -334,6 +334,9 @@ namespace TelvaBex.CalnoTor
 
         public void LevelDown()
         {
+            // Refused once the game is finished or paused, so the zoom's end does not resume it.
+            if (GameStates == GameState.GameFinishi || GameStates == GameState.GamePause)
+                return;
             gameLevel = gameLevel - 1;
             // Clamped at wave 0. This only replays the zoom and text and does not spawn enemies.
             if(gameLevel <= 0)

@@ -27,10 +27,15 @@ namespace TelvaBex.CalnoTor
         private CircleCollider2D circleCollider2D = default;
 
         /// <summary>
-        /// Holds the last seen offset to the target, so the bullet keeps steering toward that point
-        /// after the target goes inactive.
+        /// The offset from the bullet to the target's last seen position.
         /// </summary>
         private Vector3 diff = Vector3.zero;
+
+        /// <summary>
+        /// The target's last seen position, so the bullet keeps steering toward that point after
+        /// the target goes inactive.
+        /// </summary>
+        private Vector3 targetPoint = Vector3.zero;
 
         public Transform TargetTransform { set => tartgetPos = value; }
 
@@ -72,8 +77,9 @@ namespace TelvaBex.CalnoTor
             // tartgetPos must be assigned before Update runs, or this line throws.
             if (tartgetPos.gameObject.activeSelf)
             {
-                diff = tartgetPos.position - transform.position;
+                targetPoint = tartgetPos.position;
             }
+            diff = targetPoint - transform.position;
 
             var velocity = Vector3.zero;
 

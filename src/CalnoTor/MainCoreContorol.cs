@@ -85,6 +85,8 @@ namespace TelvaBex.CalnoTor
         {
             // Hpテキストのアニメーション
             damageSequence = DOTween.Sequence();
+            // Each hit's sequence completes itself, not a newer one left in the shared field.
+            Sequence sequence = damageSequence;
 
             damageSequence.Append(DOTween.To
                 (
@@ -114,7 +116,7 @@ namespace TelvaBex.CalnoTor
 
             damageSequence.OnComplete(() =>
             {
-                damageSequence.Complete();
+                sequence.Complete();
                 // Shakes move the text, so its local position is put back to the value stored in
                 // Start.
                 hpTextMesh.transform.localPosition = hpTextPos;

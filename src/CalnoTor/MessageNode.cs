@@ -64,7 +64,8 @@ namespace TelvaBex.CalnoTor
             isMessage = true;
             timer = 0f;
 
-            seq.Pause();
+            // A fade still running is killed, so the new message starts from full opacity.
+            seq.Kill();
 
             // Restores full opacity in case a previous fade had lowered it.
             canvasGroup.alpha = 1f;

@@ -44,9 +44,9 @@ namespace TelvaBex.CalnoTor
             animationResouceCount = SingletonMonoBehaviour<GameData>.Instance.GameHaveResouce;
 
             scoreValueText.text = SingletonMonoBehaviour<GameData>.Instance.GameHaveScore.ToString();
-            // The text shows the stored score, but the counter starts at 0, so the first AddScore
-            // animation counts up from 0 to the new total.
-            animationScoreCount = 0;
+            // The score counter starts at the stored score too, so the first AddScore counts up from
+            // the score shown.
+            animationScoreCount = SingletonMonoBehaviour<GameData>.Instance.GameHaveScore;
 
             // 資源数からターレットUIの再構築.
             TurretUIUpdate();

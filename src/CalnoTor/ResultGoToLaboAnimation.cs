@@ -20,6 +20,8 @@ namespace TelvaBex.CalnoTor
         [SerializeField]
         Color colorFrom = Color.white;
 
+        Sequence sequence;
+
         public void AnimationStart()
         {
             baseDataList = SingletonMonoBehaviour<GameData>.Instance.GameBaseDataList;
@@ -42,9 +44,11 @@ namespace TelvaBex.CalnoTor
             // With no upgradable base, the button keeps its colour.
             if(availableBaseCount > 0)
             {
-                Sequence sequence = DOTween.Sequence();
+                // A pulse from an earlier start is replaced, not doubled.
+                sequence.Kill();
+                sequence = DOTween.Sequence();
                 sequence.SetEase(Ease.Linear);
-                // -1 loops forever; nothing here stops the sequence.
+                // -1 loops forever, until the screen is destroyed.
                 sequence.SetLoops(-1);
                 // Each leg lasts animationSpeed seconds, so one full pulse takes twice that: 0.1
                 // gives 0.2 s. This first leg starts from the button's current colour, not
@@ -52,6 +56,11 @@ namespace TelvaBex.CalnoTor
                 sequence.Append(DOTween.To(() => goToLaboButtonImage.color, (Color color) => goToLaboButtonImage.color = color, colorTo, animationSpeed));
                 sequence.Append(DOTween.To(() => goToLaboButtonImage.color, (Color color) => goToLaboButtonImage.color = color, colorFrom, animationSpeed));
             }
+        }
+
+        private void OnDestroy()
+        {
+            sequence.Kill();
         }
     }
 }

@@ -103,6 +103,11 @@ namespace TelvaBex.CalnoTor
                 Debug.Log(path);
             }
 
+            if (sceneStack.Count > 0)
+            {
+                FirebaseAnalyticsTracker.SetCurrentScreen(sceneStack.Peek());
+            }
+
             SceneSequencer.instance.StartChangeScene(sceneList);
         }
     }
