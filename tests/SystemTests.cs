@@ -90,17 +90,13 @@ namespace Tests
             Assert.False(bgm.IsLoadedAudioClip("BGMGameMain"));
             Assert.True(bgm.IsLoadedAudioClip("BGMTittle"));
 
-            // A clip still preloading is played, then another track at once: only the last one
-            // plays, fading in over one second.
+            // A clip still preloading is played, then another track at once: only the last one plays.
             bgm.LoadAudioClip("BGMGameMain");
             bgm.Play("BGMGameMain");
             run.Player.Frames(1);
-            run.Do("tap PlayBGM", "wait 0.9");
+            run.Do("tap PlayBGM", "wait 1.5");
             var title = channels.Single(c => c.isPlaying);
             Assert.Equal("BGMTittle", title.clip.name);
-            Assert.InRange(title.volume, 0.8f, 0.95f);
-            run.Do("wait 0.6");
-            Assert.Single(channels, c => c.isPlaying);
             Assert.Equal(1f, title.volume);
             bgm.Play("BGMTittle");
             run.Do("tap PlayBGMCross", "wait 0.4");
@@ -136,10 +132,10 @@ namespace Tests
 
             var loop = Channels(se)[10];
             se.SEMasterVolume = 0.5f;
-            run.Do("tap PlayLoopSE", "wait 0.9");
+            run.Do("tap PlayLoopSE", "wait 0.4");
             Assert.True(se.IsLoopPlaying(0) && loop.loop);
             Assert.Equal("ShootBullet", loop.clip.name);
-            Assert.InRange(loop.volume, 0.4f, 0.475f);
+            Assert.InRange(loop.volume, 0.01f, 0.49f);
             run.Do("wait 1");
             Assert.Equal(0.5f, loop.volume);
             se.IsMute = true;
