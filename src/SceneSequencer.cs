@@ -128,8 +128,8 @@ namespace TelvaBex
                 return;
             }
 
-            // The text is parsed as a format string, so literal braces must be doubled. Line 983
-            // passes GetLog output this way.
+            // The text is parsed as a format string, so literal braces must be doubled. GameStarter
+            // and LoadAddScene pass GetLog output this way.
             logStackBuilder.AppendFormat(LogPrefix + format + "\n", args);
         }
 
