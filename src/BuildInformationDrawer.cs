@@ -94,8 +94,9 @@ namespace TelvaBex
                     );
             }
 
-            // The bool cast uses Unity's object check, so a destroyed component counts as absent.
-            if (showFPS && (bool)calculateFPS)
+            // The bool conversion uses Unity's object check, so a destroyed component counts as
+            // absent.
+            if (showFPS && calculateFPS)
             {
                 stringBuilder.AppendFormat("{0} FPS\n", calculateFPS.Current);
             }

@@ -42,8 +42,8 @@ namespace TelvaBex
 
                 // The effect is parented under the object pool, so it outlives this enemy and
                 // stays in place.
-                var jammingObj = Instantiate(jammingObject, ObjectPool.transform.transform).GetComponent<JammingEnemyAnimation>();
-                jammingObj.transform.position = (transform.position);
+                var jammingObj = Instantiate(jammingObject, ObjectPool.transform).GetComponent<JammingEnemyAnimation>();
+                jammingObj.transform.position = transform.position;
                 // Effect length follows the enemy's x scale; for example, a scale of 0.5 with the
                 // default 6.0 gives 3.0.
                 jammingObj.CreateAnimation(transform.localScale.x * scaleLecgth, jamminganimationTime);
