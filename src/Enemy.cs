@@ -122,7 +122,7 @@ namespace TelvaBex
 				}
 			}
 
-			public int DamageStrage
+			public int DamageStorage
 			{
 				get
 				{

@@ -76,7 +76,7 @@ namespace TelvaBex.CalnoTor
             // any core.
             if (tag == Const.TagEnemy || (tag == Const.TagThroughEnemy && gameObject.tag == Const.TagMainBase))
             {
-                int damage = collision.gameObject.GetComponent<Enemy>().DamageStrage;
+                int damage = collision.gameObject.GetComponent<Enemy>().DamageStorage;
                 Damage(damage);
             }
         }
