@@ -32,19 +32,19 @@ namespace TelvaBex
                 targetObject = targetTranfrom;
                 var safeRect = Screen.safeArea;
 
-                float safeAreaSize2Width = Screen.width / screenX;
-                float safeAreaSize2Heigth = Screen.height / screenY;
+                float scaleMarginWidth = Screen.width / screenX;
+                float scaleMarginHeight = Screen.height / screenY;
 
                 // The margin is twice the scale ratio on larger screens. For example, 2560 wide
                 // gives a ratio of 2.0 and a margin of 4 pixels; 1280 or less gives 0.
-                safeAreaSize2Width = safeAreaSize2Width <= 1.0f ? 0.0f : safeAreaSize2Width * 2.0f;
-                safeAreaSize2Heigth = safeAreaSize2Heigth <= 1.0f ? 0.0f : safeAreaSize2Heigth * 2.0f;
+                scaleMarginWidth = scaleMarginWidth <= 1.0f ? 0.0f : scaleMarginWidth * 2.0f;
+                scaleMarginHeight = scaleMarginHeight <= 1.0f ? 0.0f : scaleMarginHeight * 2.0f;
 
-                right = Screen.width  - insideLength - safeRect.x - safeAreaSize2Width;
-                left = insideLength + safeRect.x      + safeAreaSize2Width;
+                right = Screen.width  - insideLength - safeRect.x - scaleMarginWidth;
+                left = insideLength + safeRect.x      + scaleMarginWidth;
                 // The top edge is the safe area's top, below a notch or cutout.
-                up = safeRect.y + safeRect.height - insideLength - safeAreaSize2Heigth;
-                down = insideLength + safeRect.y      + safeAreaSize2Heigth;
+                up = safeRect.y + safeRect.height - insideLength - scaleMarginHeight;
+                down = insideLength + safeRect.y      + scaleMarginHeight;
                 // Must run before PositionReset or EnemyDirectionUpdate, because they use myRect
                 // and the bounds set here.
                 myRect = GetComponent<RectTransform>();
