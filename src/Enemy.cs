@@ -265,7 +265,7 @@ namespace TelvaBex
 
 				// This is integer division, so enemyHp must not be 0. 25 resources over 10 hp
 				// gives 2 per point of damage, while 5 over 10 gives 0 and is raised to 1.
-				int addRate = Mathf.FloorToInt(addResouce / hp);
+				int addRate = addResouce / hp;
 
 				addResouceRate = addRate <= 1 ? 1 : addRate;
 
