@@ -31,18 +31,18 @@ namespace TelvaBex.CalnoTor
             // base.Damage handles the parent.
             if (calcHp <= 0)
             {
-                float clacTransform = transform.localScale.x;
+                float parentScale = transform.localScale.x;
                 for (int i = 0; i < divisionNumber; i++)
                 {
                     Enemy enemy = ObjectPool.EnemyInstantiate(ObjectPool.PoolObjectType.NormalEnemy);
                     // A random angle from 0 to 180 degrees, in the radians that Mathf.Cos and
                     // Mathf.Sin take.
                     float rand = Random.Range(0.0f, 180.0f) * Mathf.Deg2Rad;
-                    Vector3 vec = transform.position + new Vector3(Mathf.Cos(rand) * clacTransform, Mathf.Sin(rand) * clacTransform, 0.0f);
+                    Vector3 vec = transform.position + new Vector3(Mathf.Cos(rand) * parentScale, Mathf.Sin(rand) * parentScale, 0.0f);
                     enemy.transform.position = vec;
                     // Each child is placed one parent-scale away from the parent and aims at the
                     // origin. With a parent scale of 1, each child has scale 0.5.
-                    enemy.transform.localScale = new Vector3(clacTransform / divisionNumber, clacTransform / divisionNumber, 1.0f);
+                    enemy.transform.localScale = new Vector3(parentScale / divisionNumber, parentScale / divisionNumber, 1.0f);
                     Vector3 dirVec = Vector3.zero - vec;
                     // HP rounds up and resources round down. For example, MaxHp 5 gives each child
                     // 3 HP, and AddResouce 5 gives each child 2.

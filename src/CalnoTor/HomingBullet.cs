@@ -8,7 +8,7 @@ namespace TelvaBex.CalnoTor
         /// <summary>
         /// 追尾対象
         /// </summary>
-        private Transform tartgetPos;
+        private Transform targetTransform;
 
         /// <summary>
         /// 誘導開始
@@ -37,7 +37,7 @@ namespace TelvaBex.CalnoTor
         /// </summary>
         private Vector3 targetPoint = Vector3.zero;
 
-        public Transform TargetTransform { set => tartgetPos = value; }
+        public Transform TargetTransform { set => targetTransform = value; }
 
         void Start()
         {
@@ -74,24 +74,22 @@ namespace TelvaBex.CalnoTor
             {
                 return;
             }
-            // tartgetPos must be assigned before Update runs, or this line throws.
-            if (tartgetPos.gameObject.activeSelf)
+            // targetTransform must be assigned before Update runs, or this line throws.
+            if (targetTransform.gameObject.activeSelf)
             {
-                targetPoint = tartgetPos.position;
+                targetPoint = targetTransform.position;
             }
             diff = targetPoint - transform.position;
 
-            var velocity = Vector3.zero;
-
             // This is the constant acceleration that covers diff in the remaining time: a = 2(d -
             // v·t)/t². As homing nears 0 it grows very large, so the clamp below limits it.
-            velocity += (diff - MoveVec * homing) * 2 / (homing * homing);
+            var acceleration = (diff - MoveVec * homing) * 2 / (homing * homing);
 
             // Clamps the acceleration to maxAccel, comparing squared lengths to avoid a square
             // root.
-            if (velocity.sqrMagnitude > maxAccel * maxAccel)
+            if (acceleration.sqrMagnitude > maxAccel * maxAccel)
             {
-                velocity = velocity.normalized * maxAccel;
+                acceleration = acceleration.normalized * maxAccel;
             }
 
             homing -= Time.deltaTime;
@@ -104,7 +102,7 @@ namespace TelvaBex.CalnoTor
                 return;
             }
 
-            MoveVec += velocity * Time.deltaTime;
+            MoveVec += acceleration * Time.deltaTime;
             transform.position = transform.position + MoveVec * speed * Time.deltaTime;
         }
 

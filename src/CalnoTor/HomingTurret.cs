@@ -137,8 +137,8 @@ namespace TelvaBex.CalnoTor
                     //射程圏内だったらターゲットリストに入れる
                     if (targetEnemies[i].tartgetLength < ShotRange * ShotRange)
                     {
-                        int a = targetEnemies[i].enemyNumber;
-                        gameObjects.Add(previewControl.Enemies[a].gameObject);
+                        int enemyNumber = targetEnemies[i].enemyNumber;
+                        gameObjects.Add(previewControl.Enemies[enemyNumber].gameObject);
                     }
                 }
             }
@@ -152,13 +152,13 @@ namespace TelvaBex.CalnoTor
                     //添え字番号を登録
                     targetEnemy.enemyNumber = i;
                     //「敵の座標ー砲台の座標」の二乗を求める
-                    float a = (objectGenerator.AliveEnemyList[i].transform.position - transform.position).sqrMagnitude;
-                    float b = objectGenerator.AliveEnemyList[i].transform.localScale.x;
+                    float length = (objectGenerator.AliveEnemyList[i].transform.position - transform.position).sqrMagnitude;
+                    float scale = objectGenerator.AliveEnemyList[i].transform.localScale.x;
                     // The enemy's scale squared is subtracted so bigger enemies come into range
                     // sooner. Example: distance 5 and scale 1 give 25-1=24.
-                    a -= b * b;
+                    length -= scale * scale;
                     //距離を格納する
-                    targetEnemy.tartgetLength = a;
+                    targetEnemy.tartgetLength = length;
                     //ターゲットリストに追加する
                     targetEnemies.Add(targetEnemy);
                 }
@@ -174,10 +174,10 @@ namespace TelvaBex.CalnoTor
                     //射程圏内だったらターゲットリストに入れる
                     if (targetEnemies[i].tartgetLength < ShotRange * ShotRange)
                     {
-                        int a = targetEnemies[i].enemyNumber;
+                        int enemyNumber = targetEnemies[i].enemyNumber;
                         // Candidates are added nearest first, which decides which enemy each
                         // bullet gets.
-                        gameObjects.Add(objectGenerator.AliveEnemyList[a].gameObject);
+                        gameObjects.Add(objectGenerator.AliveEnemyList[enemyNumber].gameObject);
                     }
                 }
             }
@@ -192,10 +192,10 @@ namespace TelvaBex.CalnoTor
                 float differenceY = gameObjects[i].transform.position.y - transform.position.y;
 
                 //標的の座標から角度を計算する
-                double enemyAngle = Mathf.Atan2(differenceY, differenceX);
+                float enemyAngle = Mathf.Atan2(differenceY, differenceX);
 
                 //ピポットの角度（度数法に変換）
-                float pivotAngle = (float)enemyAngle * Mathf.Rad2Deg - Const.OneQuarter;
+                float pivotAngle = enemyAngle * Mathf.Rad2Deg - Const.OneQuarter;
                 //-180~+180 を 0~360 に変換し、マイナスの角度をなくす
                 if (pivotAngle < 0f) pivotAngle += Const.OneRevolution;
 
@@ -231,7 +231,7 @@ namespace TelvaBex.CalnoTor
             base.BulletFire();
             // Every bullet starts along the cannon's current up direction and then homes on its
             // own target.
-            Vector3 moveVector = (CannonPivot.rotation) * Vector3.up;
+            Vector3 moveVector = CannonPivot.rotation * Vector3.up;
 
             int number = 0;
 

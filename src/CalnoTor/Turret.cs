@@ -176,11 +176,11 @@ namespace TelvaBex.CalnoTor
         }
 
         /// <summary>弾丸の情報</summary>
-        private Bullet[] bulletss = default;
+        private Bullet[] bullets = default;
         protected Bullet[] Bullets
         {
-            get { return bulletss; }
-            set { bulletss = value; }
+            get { return bullets; }
+            set { bullets = value; }
         }
 
         /// <summary>弾の発射フラグ</summary>
@@ -215,7 +215,7 @@ namespace TelvaBex.CalnoTor
             if (pivot != null)
             {
                 pivotPoint.position = pivot.position;
-                mainTrans.transform.parent = pivotPoint;
+                mainTrans.parent = pivotPoint;
             }
             // The initial rotation is applied whether or not a pivot was given.
             pivotPoint.Rotate(rotation);
