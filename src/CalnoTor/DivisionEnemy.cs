@@ -37,7 +37,7 @@ namespace TelvaBex.CalnoTor
                     Enemy enemy = ObjectPool.EnemyInstantiate(ObjectPool.PoolObjectType.NormalEnemy);
                     // A random angle from 0 to 180 degrees, in the radians that Mathf.Cos and
                     // Mathf.Sin take.
-                    float rand = Random.Range(0.0f, 180.0f) * Mathf.Deg2Rad;
+                    float rand = Random.Range(0.0f, Const.HalfRevolution) * Mathf.Deg2Rad;
                     Vector3 vec = transform.position + new Vector3(Mathf.Cos(rand) * parentScale, Mathf.Sin(rand) * parentScale, 0.0f);
                     enemy.transform.position = vec;
                     // Each child is placed one parent-scale away from the parent and aims at the

@@ -81,7 +81,7 @@ namespace TelvaBex.CalnoTor
             if (Alive)
             {
                 Enemy enemy = ObjectPool.EnemyInstantiate(ObjectPool.PoolObjectType.NormalEnemy);
-                float angle = Random.Range(0f, 180f) * Mathf.Deg2Rad;
+                float angle = Random.Range(0f, Const.HalfRevolution) * Mathf.Deg2Rad;
                 // The nest's current x scale is read mid grow-back, so the offset distance follows
                 // the scale at that moment.
                 float length = transform.localScale.x;

@@ -94,11 +94,9 @@ namespace TelvaBex.CalnoTor
             float angle = 0;
             // A spawnAngle of exactly 1000 picks a random angle from 0 to 180 degrees; any other
             // value is read as degrees.
-            float wavedataAngle = waveData.spawnAngle;
-
             //ウェーブの角度が1000ならランダム生成
 
-            angle = wavedataAngle == 1000f ? Random.Range(0f, 180f) * Mathf.Deg2Rad : waveData.spawnAngle * Mathf.Deg2Rad;
+            angle = waveData.spawnAngle == 1000f ? Random.Range(0f, Const.HalfRevolution) * Mathf.Deg2Rad : waveData.spawnAngle * Mathf.Deg2Rad;
             
 
             //生成座標を取得
