@@ -1,4 +1,3 @@
-using System.Text;
 using UnityEngine;
 
 namespace TelvaBex.CalnoTor
@@ -70,11 +69,9 @@ namespace TelvaBex.CalnoTor
 
         public void AssignId(BaseData.BaseType baseType)
         {
-            var sb = new StringBuilder();
             // The id is the enum member name, so renaming a BaseType member orphans save data that
             // was written under the old name.
-            sb.Append(System.Enum.GetName(typeof(BaseData.BaseType), baseType));
-            this.id = sb.ToString();
+            this.id = System.Enum.GetName(typeof(BaseData.BaseType), baseType);
         }
 
         public int CalcBaseLevelDataInt(
@@ -195,11 +192,8 @@ namespace TelvaBex.CalnoTor
             }
             var buf2 = Mathf.RoundToInt((BaseLevel + 1) * proportionalityConstantB);
 
-            // (buf + buf2) / 2 is integer division, so the half is already truncated before
-            // RoundToInt runs.
-            var necessaryResource = Mathf.RoundToInt((buf + buf2) / 2);
-
-            return Mathf.FloorToInt(necessaryResource);
+            // (buf + buf2) / 2 is integer division, so the half is truncated.
+            return (buf + buf2) / 2;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace TelvaBex.CalnoTor
 
             // A 2340x1080 screen gives about 2.17, which exceeds 1280/720 (about 1.78), so height
             // matching is used. Otherwise the inspector setting stays.
-            if ((float)Screen.width / (float)Screen.height > width / height)
+            if ((float)Screen.width / Screen.height > width / height)
             {
                 scaler.matchWidthOrHeight = 1f;
             }

@@ -34,7 +34,7 @@ namespace TelvaBex.CalnoTor
             // The count of 10 per chapter is hard-coded here and does not follow
             // chapterSeparation. Integer division drops a partial chapter, so 47 stages give 4
             // chapters.
-            chapterMax = Mathf.FloorToInt(SingletonMonoBehaviour<GameData>.Instance.StageExcelDataList.list.Count / 10);
+            chapterMax = SingletonMonoBehaviour<GameData>.Instance.StageExcelDataList.list.Count / 10;
             chapterMoveObject.SetActive(true);
 
             //チャプターを生成し、ボタンイベントを割り当てる.

@@ -25,9 +25,7 @@ namespace TelvaBex.CalnoTor
             int ltimesB = Mathf.RoundToInt(laboLevel * proportionalityConstantB);
 
             // Integer division halves first, so odd sums round down: 23 + 6 = 29 gives 14.
-            int TotalNecessaryLevelResource = Mathf.RoundToInt((NecessaryLevelResource + ltimesB) / 2);
-
-            return Mathf.FloorToInt(TotalNecessaryLevelResource);
+            return (NecessaryLevelResource + ltimesB) / 2;
         }
     }
 }

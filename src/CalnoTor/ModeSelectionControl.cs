@@ -198,7 +198,7 @@ namespace TelvaBex.CalnoTor
                 }
             }
             // 選択しているステージのチャプター
-            int chapter = Mathf.FloorToInt((float)(SingletonMonoBehaviour<GameData>.Instance.SelectStageNumber / capterCount));
+            int chapter = SingletonMonoBehaviour<GameData>.Instance.SelectStageNumber / capterCount;
             // 選択しているステージの座標を調整
             float contentPosition = SingletonMonoBehaviour<GameData>.Instance.SelectStageNumber * stageSpaceLength + chapter * chapterSpaceLength;
 
