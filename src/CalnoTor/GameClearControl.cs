@@ -20,22 +20,22 @@ namespace TelvaBex.CalnoTor
 
         void Start()
         {
-            int numbar = SingletonMonoBehaviour<GameData>.Instance.SelectStageNumber + 1;
+            int nextStageNum = SingletonMonoBehaviour<GameData>.Instance.SelectStageNumber + 1;
             List<StageExcelData> stageList = SingletonMonoBehaviour<GameData>.Instance.StageExcelDataList.list;
             AnalyticsTracker.SendClearStage(SingletonMonoBehaviour<GameData>.Instance.SelectStageNumber);
             stageList[SingletonMonoBehaviour<GameData>.Instance.SelectStageNumber].stageClearBatchFlag = true;
             // Unlocking only happens when a next stage exists. For example, with 4 stages and
-            // stage index 3 selected, numbar is 4, so nothing is unlocked and no first-clear event
-            // is sent.
-            if (numbar < stageList.Count)
+            // stage index 3 selected, nextStageNum is 4, so nothing is unlocked and no first-clear
+            // event is sent.
+            if (nextStageNum < stageList.Count)
             {
                 // The first-clear event fires only while the next stage is still locked, so
                 // clearing the same stage again does not resend it.
-                if (!stageList[numbar].stageReleaseFlag)
+                if (!stageList[nextStageNum].stageReleaseFlag)
                 {
                     AnalyticsTracker.SendFirstClearStage(SingletonMonoBehaviour<GameData>.Instance.SelectStageNumber);
                 }
-                stageList[numbar].stageReleaseFlag = true;
+                stageList[nextStageNum].stageReleaseFlag = true;
             }
             playableDirectorFrom.Play();
             StartCoroutine(TimeLineAnimationWait((float)playableDirectorFrom.duration));

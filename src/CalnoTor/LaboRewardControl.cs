@@ -137,9 +137,7 @@ namespace TelvaBex.CalnoTor
 
             if (isMoveieSuccess)
             {
-                int addResouce = 0;
-                int NecesssaryResource = SingletonMonoBehaviour<GameData>.Instance.LaboData.CalcNecessaryLaboLevelUpResource(SingletonMonoBehaviour<GameData>.Instance.LaboLevel);
-                addResouce = NecesssaryResource * rewardBonus;
+                int addResouce = SingletonMonoBehaviour<GameData>.Instance.LaboData.CalcNecessaryLaboLevelUpResource(SingletonMonoBehaviour<GameData>.Instance.LaboLevel) * rewardBonus;
 
                 rewardImage.enabled = false;
                 freeRewardText.enabled = false;

@@ -110,7 +110,7 @@ namespace TelvaBex.CalnoTor
                 (hpAnimationData.hpShakeAnimationTime,
                 hpAnimationData.hpShakeLength));
 
-            damageSequence.Join(transform.gameObject.transform.DOShakePosition
+            damageSequence.Join(transform.DOShakePosition
                 (hpAnimationData.baseShakeAnimationTime,
                 hpAnimationData.baseShakeLength));
 

@@ -70,13 +70,11 @@ namespace TelvaBex.CalnoTor
             // Restores full opacity in case a previous fade had lowered it.
             canvasGroup.alpha = 1f;
 
-            bool setIndex = false;
-
             // Index 0 shows the first message; any other value shows the second.
-            setIndex = index == 0 ? true : false;
+            bool isFirstMessage = index == 0;
 
-            massageObject[0].SetActive(setIndex);
-            massageObject[1].SetActive(!setIndex);
+            massageObject[0].SetActive(isFirstMessage);
+            massageObject[1].SetActive(!isFirstMessage);
         }
     }
 }

@@ -157,15 +157,15 @@ namespace TelvaBex.CalnoTor
 
                 // The x/y halves are chosen by parity and both end up as the local Y: even stages
                 // sit at 64 and odd stages at -64, which gives the ladder shape.
-                float buttonPositionX = checkCount == 0 ? buttonLength.x : buttonLength.y;
+                float buttonPositionY = checkCount == 0 ? buttonLength.x : buttonLength.y;
                 // ボタンの座標を調整
-                button.StageButton.gameObject.transform.localPosition = new Vector3(0.0f, buttonPositionX, 0.0f);
+                button.StageButton.gameObject.transform.localPosition = new Vector3(0.0f, buttonPositionY, 0.0f);
 
                 // The badge works the same way: parity picks 192 or 30 as its local Y, while
                 // clearBatchX stays the fixed X.
-                float batchPositionX = checkCount == 0 ? clearBatchLength.x : clearBatchLength.y;
+                float batchPositionY = checkCount == 0 ? clearBatchLength.x : clearBatchLength.y;
                 // クリア回数を表示してる座標を調整
-                button.ClearBatchObject.transform.localPosition = new Vector3(clearBatchX, batchPositionX, 0.0f);
+                button.ClearBatchObject.transform.localPosition = new Vector3(clearBatchX, batchPositionY, 0.0f);
 
 
                 // This copy is declared inside the loop so each click lambda captures its own
@@ -501,24 +501,24 @@ namespace TelvaBex.CalnoTor
         {
             // SEのステートによってスプライトの切り替え
             // 音全体のステートによってスプライトの切り替え
-            bool seIsMute = true;
-            bool masterIsMute = true;
+            bool seIsOn = true;
+            bool masterIsOn = true;
             {
                 float volume = SingletonMonoBehaviour<SEPlayer>.Instance.SEMasterVolume;
-                // seIsMute and masterIsMute are true when their volume is 1. soundSprites[0] shows
+                // seIsOn and masterIsOn are true when their volume is 1. soundSprites[0] shows
                 // only when both are 1, every other mix shows soundSprites[1], and the array needs
                 // two entries.
-                seIsMute = Mathf.Approximately(volume, 1.0f);
+                seIsOn = Mathf.Approximately(volume, 1.0f);
             }
             {
                 float volume = SingletonMonoBehaviour<BGMPlayer>.Instance.MasterVolume;
-                masterIsMute = Mathf.Approximately(volume, 1.0f);
+                masterIsOn = Mathf.Approximately(volume, 1.0f);
             }
 
             // 最終的に判断するフラグ 音が出る状態かどうか
-            soundImage.sprite = (seIsMute && masterIsMute) ? soundSprites[0] : soundSprites[1];
+            soundImage.sprite = (seIsOn && masterIsOn) ? soundSprites[0] : soundSprites[1];
 
-            if (seIsMute && masterIsMute)
+            if (seIsOn && masterIsOn)
             {
                 // オブジェクトのサウンドをONにする
                 soundImage.sprite = soundSprites[0];

@@ -305,9 +305,9 @@ namespace TelvaBex.CalnoTor
                     // rather than destroyed.
                     resouceCount++;
                 }
-                var resouceQueue = resoucequeue.Dequeue();
-                resouceQueue.OnAwake();
-                return resouceQueue;
+                var useResouce = resoucequeue.Dequeue();
+                useResouce.OnAwake();
+                return useResouce;
             }
             else
             {

@@ -109,9 +109,9 @@ namespace TelvaBex.CalnoTor
                 // A turret is affordable when its cost is less than or equal to the resources
                 // held. For example, a cost of 50 with 50 held raises the node to usePointY, and
                 // 49 held lowers it to notUsePointY.
-                bool play = (value <= SingletonMonoBehaviour<GameData>.Instance.GameHaveResouce);   // 所持資源数に対して建設可能資源数が同じか少ないか.
-                float endPoint = (play) ? usePointY : notUsePointY;
-                weaponUIControl.CreateObjectNodes[i].TurretUIAnimation(endPoint, animationSpeed, play);
+                bool canBuild = (value <= SingletonMonoBehaviour<GameData>.Instance.GameHaveResouce);   // 所持資源数に対して建設可能資源数が同じか少ないか.
+                float endPoint = (canBuild) ? usePointY : notUsePointY;
+                weaponUIControl.CreateObjectNodes[i].TurretUIAnimation(endPoint, animationSpeed, canBuild);
             }
         }
 

@@ -152,7 +152,7 @@ namespace TelvaBex.CalnoTor
 
             // 報酬抽選
             int rand = UnityEngine.Random.Range(0, 100);
-            int totalRate = 0;
+            int selectedReward = 0;
 
             for (int i = 0; i < appearanceRate.Length; i++)
             {
@@ -165,7 +165,7 @@ namespace TelvaBex.CalnoTor
 
                 if (rand < innerRate)
                 {
-                    totalRate = i;
+                    selectedReward = i;
                     break;
                 }
             }
@@ -173,9 +173,9 @@ namespace TelvaBex.CalnoTor
             // Integer division turns the percentage into a multiplier: 300 becomes 3 and 400
             // becomes 4. Any part below 100 is dropped, so 350 becomes 3, while the text still
             // shows the full percentage.
-            rewardBonus = rewardIndex[totalRate] / 100;
-            specoalBonusText.text = $"+{rewardIndex[totalRate]}%";
-            moveRewardText.text = $"+{rewardIndex[totalRate]}%";
+            rewardBonus = rewardIndex[selectedReward] / 100;
+            specoalBonusText.text = $"+{rewardIndex[selectedReward]}%";
+            moveRewardText.text = $"+{rewardIndex[selectedReward]}%";
 
             // 所持結晶設定
             totalResouceText.text = $"{GameData.Instance.AllTotalResource}";
@@ -413,15 +413,15 @@ namespace TelvaBex.CalnoTor
         /// <summary>
         /// 結果演出スキップ時に結晶量と所持結晶量を算出する
         /// </summary>
-        /// <param name="totalsouce"></param>
-        /// <param name="totalresouce"></param>
-        private void SkipResultCalculation(int totalsouce, int totalresouce)
+        /// <param name="getResouce"></param>
+        /// <param name="getTotalResouce"></param>
+        private void SkipResultCalculation(int getResouce, int getTotalResouce)
         {
-            resultSkip.score = totalsouce;
-            resultSkip.getResouce = totalsouce;
-            resultSkip.getTotalResouce = totalresouce;
+            resultSkip.score = getResouce;
+            resultSkip.getResouce = getResouce;
+            resultSkip.getTotalResouce = getTotalResouce;
 
-            int transTotalGetResouce = totalsouce;                      // 一時的な結晶データ
+            int transTotalGetResouce = getResouce;                      // 一時的な結晶データ
             int transLevelUpStorage = GameData.Instance.LevelUpStorage; // 一時的な成長過程のゲージ量
             int transLaboLevel = GameData.Instance.LaboLevel;           // 一時的なラボレベル
 

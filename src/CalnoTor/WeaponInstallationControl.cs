@@ -355,7 +355,7 @@ namespace TelvaBex.CalnoTor
 
             // Jamming-tagged UI is not counted; any other hit blocks placement, and with no hits
             // the spot is placeable.
-            int obj = 0;
+            int blockingCount = 0;
 
             for (int i = 0; i < results.Count; i++)
             {
@@ -363,10 +363,10 @@ namespace TelvaBex.CalnoTor
                 {
                     continue;
                 }
-                obj++;
+                blockingCount++;
             }
 
-            return obj > 0;
+            return blockingCount > 0;
         }
 
         /// <summary>
