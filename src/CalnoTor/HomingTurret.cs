@@ -250,18 +250,18 @@ namespace TelvaBex.CalnoTor
                 );
 
                 //射程圏内リストの中の敵の座標を取得
-                GameObject g = null;
+                GameObject target = null;
                 // Once the bullets outnumber the targets, every extra bullet aims at the first,
                 // nearest target. Example: three bullets and two targets go to targets 0, 1, 0.
                 if (i >= targetEnemyObject.Count)
                 {
                     number = 0;
                 }
-                g = targetEnemyObject[number];
+                target = targetEnemyObject[number];
                 number++;
 
                 //座標を取得
-                Bullets[i].gameObject.GetComponent<HomingBullet>().TargetTransform = g.transform;
+                Bullets[i].gameObject.GetComponent<HomingBullet>().TargetTransform = target.transform;
 
 
                 //弾の親をぷーるのゲームオブジェクトに変更

@@ -120,7 +120,7 @@ namespace TelvaBex.CalnoTor
         private int playSeCount = 3;
         private bool isSkip = true;
         private bool isMovies = false;
-        private bool isInterstitia = false;
+        private bool isInterstitial = false;
         private bool isMoveieSuccess = true;
 
         //動画報酬（アドフリ公式様）
@@ -828,10 +828,10 @@ namespace TelvaBex.CalnoTor
             PauseManager.Instance.Pause();
             SEPlayer.Instance.IsMute = true;
             BGMPlayer.Instance.IsMute = true;
-            isInterstitia = true;
+            isInterstitial = true;
             // Resumes when MovieInterstitialOnCloseAd or MovieInterstitialOnFailedPlaying clears
             // the flag.
-            yield return new WaitWhile(() => isInterstitia);
+            yield return new WaitWhile(() => isInterstitial);
             PauseManager.Instance.UnPause();
             SEPlayer.Instance.IsMute = false;
             BGMPlayer.Instance.IsMute = false;
@@ -859,12 +859,12 @@ namespace TelvaBex.CalnoTor
         private void MovieInterstitialOnFailedPlaying(string appId, string adnetworkKey)
         {
             // インステ動画再生に失敗した際に呼ばれます。
-            isInterstitia = false;
+            isInterstitial = false;
             Debug.LogFormat("<MovieInterstitial> OnFailedPlaying: {0}, {1}", appId, adnetworkKey);
         }
         private void MovieInterstitialOnCloseAd(string appId, string adnetworkKey)
         {
-            isInterstitia = false;
+            isInterstitial = false;
             Debug.LogFormat("<MovieInterstitial> OnCloseAd: {0}, {1}", appId, adnetworkKey);
         }
     }
